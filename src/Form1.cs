@@ -1125,7 +1125,7 @@ namespace ChooseFromSetup
         {
             DirectoryEntry de = new DirectoryEntry();
             string DeNativeGuid = de.NativeGuid;
-            DirectoryEntry guidDe = new DirectoryEntry("LDAP://{GUID=" + DeNativeGuid + ">");
+            DirectoryEntry guidDe = new DirectoryEntry("LDAP://<GUID=" + DeNativeGuid + ">");
             return guidDe.Path.Remove(0, 7);
         }
 
@@ -1526,8 +1526,8 @@ namespace ChooseFromSetup
             {
                 StartAction();
                 // One Remove-MessageClassification is run per row, each using the row's full
-                // Identity from Tag.
-                foreach (ListViewItem lvi in listViewMC.Items)
+                // Identity from Tag. The rows are copied first, as each run reloads the list.
+                foreach (ListViewItem lvi in new System.Collections.ArrayList(listViewMC.Items))
                 {
                     string sCommand = "Remove-MessageClassification -Identity \"";
                     sCommand += EscapePs(Convert.ToString(lvi.Tag)) + "\"";
