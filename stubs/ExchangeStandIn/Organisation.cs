@@ -10,7 +10,6 @@ using System.Linq;
 using System.Management.Automation;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.RegularExpressions;
 
 namespace ExchangeStandIn
 {
@@ -82,7 +81,6 @@ namespace ExchangeStandIn
 		public Collection<PSObject> Run(string sScript)
 		{
 			List<KeyValuePair<string, bool>> tokens = Tokens(sScript);
-			if (tokens.Count == 0) return new Collection<PSObject>();
 			string sCmdlet = tokens[0].Key;
 			if (!Cmdlets.ContainsKey(sCmdlet))
 				throw new InvalidOperationException("The term '" + sCmdlet + "' is not recognized as the name of a cmdlet.");
