@@ -22,13 +22,15 @@ namespace System.DirectoryServices
 		public DirectoryEntry(string path)
 		{
 			Path = path;
+			Server = Regex.Match(path, @"^(?:(?:GC|LDAP)://)?([^/=,]*(?=/|$))?");
+			DistinguishedName = path.Substring(Server.Length).TrimStart('/');
 		}
 
 		public string Path { get; private set; }
 
 		// The path's scheme and server ("GC://host"), then its distinguished name.
-		internal Match Server { get { return Regex.Match(Path, @"^(?:(?:GC|LDAP)://)?([^/=,]*(?=/|$))?"); } }
-		internal string DistinguishedName { get { return Path.Substring(Server.Length).TrimStart('/'); } }
+		internal readonly Match Server;
+		internal readonly string DistinguishedName;
 
 		// The object's attributes, or null when there is none at the path.
 		internal Dictionary<string, object> Find()

@@ -143,8 +143,11 @@ namespace ExchangeStandIn
 					break;
 				case "set-messageclassification":
 					Classification mc = FindClassification(p["Identity"]);
-					if (p.ContainsKey("Name") && string.Compare(mc.Name, p["Name"], true) != 0) CheckNameFree(p["Name"]);
-					if (p.ContainsKey("Name")) mc.Name = p["Name"];
+					if (p.ContainsKey("Name"))
+					{
+						if (string.Compare(mc.Name, p["Name"], true) != 0) CheckNameFree(p["Name"]);
+						mc.Name = p["Name"];
+					}
 					if (p.ContainsKey("RetainClassificationEnabled")) mc.RetainClassificationEnabled = p["RetainClassificationEnabled"] == "$true";
 					break;
 				case "remove-messageclassification":
