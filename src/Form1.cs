@@ -100,6 +100,7 @@ namespace ChooseFromSetup
 
 			listViewTA.Items.Clear();
             int iApp = -1;
+            ListViewItem lviApp = null;
 
             string sErr = "";
             int iMax = 1;
@@ -220,7 +221,7 @@ namespace ChooseFromSetup
                                                 System.Drawing.FontStyle.Bold);
                                             lvi.BackColor = Color.Turquoise;
 
-                                            iApp = lvi.Index;
+                                            lviApp = lvi;
                                         }
 
                                         lvi = null;
@@ -239,8 +240,13 @@ namespace ChooseFromSetup
 
                     }
                 }
+                runspace.Dispose();
             }
             if (!string.IsNullOrEmpty(sErr)) ShowErr(sErr);
+
+            // The row's index is read once all rows are in, as the sorter moves rows added before
+            // others.
+            if (lviApp != null) iApp = lviApp.Index;
 
             // A negative iApp means no listed agent has this program's name, so it is treated as
             // not installed. Enable and Prioritize stay off and the status shows Stopped.
@@ -424,6 +430,7 @@ namespace ChooseFromSetup
 
                     }
                 }
+                runspace.Dispose();
             }
 
 
@@ -431,8 +438,8 @@ namespace ChooseFromSetup
 
             cmdDeleteMC.Enabled = false;
             // Delete is off until a row is selected. Delete All follows whether the list has any
-            // rows at all.
-            cmdDeleteAllMC.Enabled = (listViewMC.Items.Count > 0);
+            // classification rows, and not only the "<none>" row, which has no Tag.
+            cmdDeleteAllMC.Enabled = (listViewMC.Items.Count > 0 && listViewMC.Items[0].Tag != null);
 
             EndAction();
         }
@@ -546,7 +553,8 @@ namespace ChooseFromSetup
 			DialogResult dlgResult = MessageBox.Show("Are you sure you want to perform this action?\nRestarting MSExchangeTransport service." , Program.sSetupTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);  
 			if (dlgResult != DialogResult.Yes) return;
             StartAction();
-            RestartService("MSExchangeTransport", 30000);
+            string sErr = RestartService("MSExchangeTransport", 30000);
+            if (!string.IsNullOrEmpty(sErr)) ShowErr(sErr);
 			EndAction();
 		}
 
@@ -566,11 +574,12 @@ namespace ChooseFromSetup
 
         /// <summary>
         /// Runs sCommand as script text in a fresh runspace. On success it clears the error view
-        /// and then acts on LV: for the agent list it restarts MSExchangeTransport and reloads the
-        /// agents; for any other list it reloads the classifications; for a null LV it does nothing
-        /// more. On failure the exception text is shown in the error box.
+        /// and then acts on LV: for the agent list it restarts MSExchangeTransport, reloads the
+        /// agents and shows a failed restart; for any other list it reloads the classifications;
+        /// for a null LV it does nothing more. On failure the exception text is shown in the error
+        /// box. It gives whether the script ran.
         /// </summary>
-        private void ExecPowerShellScript(string sCommand, System.Windows.Forms.ListView LV)
+        private bool ExecPowerShellScript(string sCommand, System.Windows.Forms.ListView LV)
         {
             StartAction(); 
 
@@ -623,12 +632,13 @@ namespace ChooseFromSetup
             if (info != null)
             {
 
-                Runspace runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
-                runspace.Open();
+                Runspace runspace = null;
 
                 Pipeline pipeline = null;
                 try
                 {
+                    runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
+                    runspace.Open();
                     pipeline = runspace.CreatePipeline();
                 }
                 catch (Exception ex) { sErr = ex.ToString(); }
@@ -656,7 +666,7 @@ namespace ChooseFromSetup
                     pipeline.Dispose();
                 }
                     
-                runspace.Dispose();
+                if (runspace != null) runspace.Dispose();
 
                 info = null;
             }
@@ -671,8 +681,9 @@ namespace ChooseFromSetup
                 {
                     if (LV.Name == "listViewTA")
                     {
-                        RestartService("MSExchangeTransport", 30000);
+                        sErr = RestartService("MSExchangeTransport", 30000);
                         PopulateTransportAgents();
+                        if (!string.IsNullOrEmpty(sErr)) ShowErr(sErr);
                     }
                     else
                     {
@@ -687,6 +698,7 @@ namespace ChooseFromSetup
 
  
             EndAction();         
+            return bStatus;
         }
 
 
@@ -713,12 +725,12 @@ namespace ChooseFromSetup
 
 
         /// <summary>
-        /// Stops the named service, waits for Stopped, then starts it and waits for Running, with
-        /// both waits sharing one overall budget of timeoutMilliseconds. Any exception from
-        /// stopping, starting or waiting is swallowed, so callers get no result and carry on as if
-        /// the restart finished.
+        /// Stops the named service unless it is stopped already, waits for Stopped, then starts it
+        /// and waits for Running, with both waits sharing one overall budget of
+        /// timeoutMilliseconds. It gives the text of any exception from stopping, starting or
+        /// waiting, so callers can show it, or "" once the restart finished.
         /// </summary>
-        static void RestartService(string serviceName, int timeoutMilliseconds)
+        static string RestartService(string serviceName, int timeoutMilliseconds)
         {
             ServiceController service = new ServiceController(serviceName);
             try
@@ -726,7 +738,7 @@ namespace ChooseFromSetup
                 int millisec1 = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                service.Stop();
+                if (service.Status != ServiceControllerStatus.Stopped) service.Stop();
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
                 // count the rest of the timeout
@@ -739,9 +751,11 @@ namespace ChooseFromSetup
                 service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);
             }
-            catch
+            catch (Exception ex)
             {
+                return ex.ToString();
             }
+            return "";
         }
 
 
@@ -882,8 +896,8 @@ namespace ChooseFromSetup
                    
                    sCommand = sCommand + " -Confirm:$false";
                    // A null list is passed so nothing is reloaded yet. The list is refreshed after
-                   // the rename below.
-                   ExecPowerShellScript(sCommand, null);
+                   // the rename below, which is only done when the classification was created.
+                   if (!ExecPowerShellScript(sCommand, null)) return;
 
                    // The new classification is found again by its display name so its binary
                    // classification ID can be read.
@@ -937,7 +951,7 @@ namespace ChooseFromSetup
 
         /// <summary>
         /// Same selection step as btnDeleteEnable, but it updates Delete All from whether the list
-        /// has any rows.
+        /// has any classification rows.
         /// </summary>
         private void btnDeleteAllEnable(string sID)
         {
@@ -951,7 +965,7 @@ namespace ChooseFromSetup
                 listViewMC.Focus();
             }
 
-            cmdDeleteAllMC.Enabled = (listViewMC.Items.Count > 0);
+            cmdDeleteAllMC.Enabled = (listViewMC.Items.Count > 0 && listViewMC.Items[0].Tag != null);
         }
 
 
@@ -1105,8 +1119,9 @@ namespace ChooseFromSetup
 
         private void listViewMC_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e)
         {
-            // Delete follows the selection: deselecting a row turns it off again.
-            cmdDeleteMC.Enabled = e.IsSelected;
+            // Delete follows the selection of a classification row: deselecting it turns it off
+            // again.
+            cmdDeleteMC.Enabled = e.IsSelected && e.Item.Tag != null;
         }
 
         private void cmdExit_Click(object sender, EventArgs e)
@@ -1123,10 +1138,8 @@ namespace ChooseFromSetup
 
         public static string ConvertGuidToDn(string GUID)
         {
-            DirectoryEntry de = new DirectoryEntry();
-            string DeNativeGuid = de.NativeGuid;
-            DirectoryEntry guidDe = new DirectoryEntry("LDAP://<GUID=" + DeNativeGuid + ">");
-            return guidDe.Path.Remove(0, 7);
+            DirectoryEntry guidDe = new DirectoryEntry("LDAP://<GUID=" + GUID + ">");
+            return guidDe.Properties["distinguishedName"].Value.ToString();
         }
 
         public static bool Exists(string objectPath)

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Management.Automation;
 using System.Security.Cryptography;
+using System.ServiceProcess;
 using System.Text;
 
 namespace ExchangeStandIn
@@ -48,6 +49,7 @@ namespace ExchangeStandIn
 
 		List<Agent> agents = new List<Agent>();
 		List<Classification> classifications = new List<Classification>();
+		Dictionary<string, ServiceControllerStatus> services = new Dictionary<string, ServiceControllerStatus>(StringComparer.OrdinalIgnoreCase);
 
 		static string StateFile
 		{
@@ -65,6 +67,8 @@ namespace ExchangeStandIn
 					org.agents.Add(new Agent { Name = f[1], Enabled = bool.Parse(f[2]) });
 				else if (f[0] == "classification")
 					org.classifications.Add(new Classification { Name = f[1], DisplayName = f[2], SenderDescription = f[3], ClassificationID = new Guid(f[4]), RetainClassificationEnabled = bool.Parse(f[5]) });
+				else if (f[0] == "service")
+					org.services[f[1]] = (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), f[2]);
 				else if (sLine.Trim().Length > 0 && !sLine.StartsWith("#"))
 					throw new FormatException(StateFile + ": unknown line '" + sLine + "'");
 			}
@@ -74,7 +78,24 @@ namespace ExchangeStandIn
 		void Save()
 		{
 			File.WriteAllLines(StateFile, agents.Select(a => "agent|" + a.Name + "|" + a.Enabled)
-				.Concat(classifications.Select(c => string.Join("|", "classification", c.Name, c.DisplayName, c.SenderDescription, c.ClassificationID, c.RetainClassificationEnabled))));
+				.Concat(classifications.Select(c => string.Join("|", "classification", c.Name, c.DisplayName, c.SenderDescription, c.ClassificationID, c.RetainClassificationEnabled)))
+				.Concat(services.Select(s => "service|" + s.Key + "|" + s.Value)));
+		}
+
+		// Exchange's one service here, MSExchangeTransport, is running unless the state file gives
+		// it another status.
+		public ServiceControllerStatus ServiceStatus(string sService)
+		{
+			if (string.Compare(sService, "MSExchangeTransport", true) != 0)
+				throw new InvalidOperationException("Service " + sService + " was not found on computer '.'.");
+			ServiceControllerStatus status;
+			return services.TryGetValue(sService, out status) ? status : ServiceControllerStatus.Running;
+		}
+
+		public void SetServiceStatus(string sService, ServiceControllerStatus status)
+		{
+			services[sService] = status;
+			Save();
 		}
 
 		// Runs one command line: a cmdlet name, then -Parameter value pairs, -Switch and -Switch:$value.
@@ -216,6 +237,9 @@ namespace ExchangeStandIn
 		// classification. sServer is the path's server part, such as "rootdse" or a host name.
 		public Dictionary<string, object> Find(string sServer, string sDN)
 		{
+			// "<GUID=...>" binds to the object whose objectGUID is that GUID text.
+			if (sDN.StartsWith("<GUID=", StringComparison.OrdinalIgnoreCase))
+				return Objects().FirstOrDefault(o => new Guid((byte[])o["objectGUID"]) == new Guid(sDN.Substring(6).TrimEnd('>')));
 			if (sDN.Length == 0 && string.Compare(sServer, "rootdse", true) == 0)
 				return Attributes("dnsHostName", System.Net.Dns.GetHostName(), "configurationNamingContext", ConfigurationNamingContext);
 			Dictionary<string, object> found = Objects().FirstOrDefault(o => string.Compare((string)o["distinguishedName"], sDN, true) == 0);

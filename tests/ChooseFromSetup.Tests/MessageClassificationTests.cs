@@ -125,7 +125,7 @@ namespace ChooseFromSetup.Tests
 
 			Assert.True(Form1.Exists(sDN));
 			Assert.False(Form1.Exists(sDN.Replace("Boss", "Nobody")));
-			Assert.Matches("^<GUID=[0-9A-F]{32}>$", Form1.ConvertGuidToDn("00000000-0000-0000-0000-000000000003"));
+			Assert.Equal(sDN, Form1.ConvertGuidToDn("00000000-0000-0000-0000-000000000003"));
 		}
 	}
 }

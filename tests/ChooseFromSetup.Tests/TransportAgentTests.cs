@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -123,6 +124,21 @@ namespace ChooseFromSetup.Tests
 		}
 
 		[Fact]
+		public void ChangesRestartTheTransportServiceAndShowAFailedRestart()
+		{
+			Start(Agents.Concat(new[] { "service|MSExchangeTransport|Stopped" }).ToArray());
+
+			Click("cmdEnableTA", Yes);
+			Assert.Contains("service|MSExchangeTransport|Running", State());
+			Assert.True(Get<ListView>("listViewTA").Visible);
+
+			File.WriteAllLines(sState, Agents.Concat(new[] { "service|MSExchangeTransport|StopPending" }));
+			Click("cmdEnableTA", Yes);
+			Assert.Contains("Cannot stop MSExchangeTransport service", Get<TextBox>("textBoxErr").Text);
+			Assert.Equal("Clear", Get<Button>("cmdRefreshTA").Text);
+		}
+
+		[Fact]
 		public void AnsweringNoChangesNothing()
 		{
 			Start(Agents);
@@ -161,6 +177,11 @@ namespace ChooseFromSetup.Tests
 			ClickHeader("listViewTA", 0);
 			Assert.Equal("Transport Rule Agent|Enabled|1", Rows("listViewTA")[0]);
 			Assert.Equal("downarrow", Get<ListView>("listViewTA").Columns[0].ImageKey);
+
+			// Reloaded in this order, a row added later goes before this program's agent.
+			Click("cmdRefreshTA");
+			Assert.Equal("Disable", Get<Button>("cmdEnableTA").Text);
+			Assert.Equal(2, Get<NumericUpDown>("numericUpDownPrioptityTA").Value);
 		}
 
 		[Fact]
