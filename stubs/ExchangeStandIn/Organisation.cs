@@ -239,7 +239,10 @@ namespace ExchangeStandIn
 		{
 			// "<GUID=...>" binds to the object whose objectGUID is that GUID text.
 			if (sDN.StartsWith("<GUID=", StringComparison.OrdinalIgnoreCase))
-				return Objects().FirstOrDefault(o => new Guid((byte[])o["objectGUID"]) == new Guid(sDN.Substring(6).TrimEnd('>')));
+			{
+				byte[] guid = new Guid(sDN.Substring(6).TrimEnd('>')).ToByteArray();
+				return Objects().FirstOrDefault(o => ((byte[])o["objectGUID"]).SequenceEqual(guid));
+			}
 			if (sDN.Length == 0 && string.Compare(sServer, "rootdse", true) == 0)
 				return Attributes("dnsHostName", System.Net.Dns.GetHostName(), "configurationNamingContext", ConfigurationNamingContext);
 			Dictionary<string, object> found = Objects().FirstOrDefault(o => string.Compare((string)o["distinguishedName"], sDN, true) == 0);

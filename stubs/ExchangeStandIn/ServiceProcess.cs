@@ -28,16 +28,19 @@ namespace System.ServiceProcess
 		// Only a running or paused service can be stopped, and only a stopped one started.
 		public void Stop()
 		{
-			if (Status != ServiceControllerStatus.Running && Status != ServiceControllerStatus.Paused)
+			Organisation org = Organisation.Load();
+			ServiceControllerStatus status = org.ServiceStatus(serviceName);
+			if (status != ServiceControllerStatus.Running && status != ServiceControllerStatus.Paused)
 				throw new InvalidOperationException("Cannot stop " + serviceName + " service on computer '.'.");
-			Organisation.Load().SetServiceStatus(serviceName, ServiceControllerStatus.Stopped);
+			org.SetServiceStatus(serviceName, ServiceControllerStatus.Stopped);
 		}
 
 		public void Start()
 		{
-			if (Status != ServiceControllerStatus.Stopped)
+			Organisation org = Organisation.Load();
+			if (org.ServiceStatus(serviceName) != ServiceControllerStatus.Stopped)
 				throw new InvalidOperationException("Cannot start service " + serviceName + " on computer '.'.");
-			Organisation.Load().SetServiceStatus(serviceName, ServiceControllerStatus.Running);
+			org.SetServiceStatus(serviceName, ServiceControllerStatus.Running);
 		}
 
 		// Nothing here changes a status while it is waited for, so any other status times out at once.
