@@ -20,7 +20,7 @@ namespace ChooseFromSetup
 		private System.Windows.Forms.PictureBox pictureBox1;
 		internal System.Windows.Forms.Button cmdPrioritizeTA;
 		private System.Windows.Forms.Label label5;
-		private System.Windows.Forms.NumericUpDown numericUpDownPrioptityTA;
+		private System.Windows.Forms.NumericUpDown numericUpDownPriorityTA;
 		internal System.Windows.Forms.Button cmdEnableTA;
 		internal System.Windows.Forms.Button cmdInstallTA;
 		private System.Windows.Forms.GroupBox groupBox3;
@@ -258,7 +258,7 @@ namespace ChooseFromSetup
                 cmdEnableTA.Enabled = false;
 
                 cmdPrioritizeTA.Enabled = false;
-                numericUpDownPrioptityTA.Enabled = false;
+                numericUpDownPriorityTA.Enabled = false;
 
                 toolStripStatusLabelEmpty.Text = "Stopped";
                 this.toolStripStatusLabelEmpty.BackColor = System.Drawing.Color.Red;
@@ -274,14 +274,14 @@ namespace ChooseFromSetup
 
                 cmdEnableTA.Enabled = true;
 
-                numericUpDownPrioptityTA.Enabled = true;
-                numericUpDownPrioptityTA.Minimum = 1;
-                numericUpDownPrioptityTA.Maximum = iMax;
+                numericUpDownPriorityTA.Enabled = true;
+                numericUpDownPriorityTA.Minimum = 1;
+                numericUpDownPriorityTA.Maximum = iMax;
                 // Minimum and Maximum are set before Value so the parsed priority falls inside the
                 // range. Setting Value raises ValueChanged, which enables Prioritize; the next
                 // line turns it off again so the button only lights up after a change made by the
                 // user.
-                numericUpDownPrioptityTA.Value = int.Parse(listViewTA.Items[iApp].SubItems[2].Text);
+                numericUpDownPriorityTA.Value = int.Parse(listViewTA.Items[iApp].SubItems[2].Text);
                 cmdPrioritizeTA.Enabled = false;
 
 
@@ -564,7 +564,7 @@ namespace ChooseFromSetup
 			if (dlgResult != DialogResult.Yes) return;
             // Priority is taken from the spinner, which PopulateTransportAgents keeps between 1
             // and the highest priority currently listed.
-            string sCommand = "Set-TransportAgent -Identity \"" + Program.sAppName + "\" -Priority " + numericUpDownPrioptityTA.Value.ToString().Trim();
+            string sCommand = "Set-TransportAgent -Identity \"" + Program.sAppName + "\" -Priority " + numericUpDownPriorityTA.Value.ToString().Trim();
             ExecPowerShellScript(sCommand, listViewTA);
 		}
 
@@ -718,7 +718,7 @@ namespace ChooseFromSetup
 
 
 
-        private void numericUpDownPrioptityTA_ValueChanged(Object sender, EventArgs e)
+        private void numericUpDownPriorityTA_ValueChanged(Object sender, EventArgs e)
         {
             cmdPrioritizeTA.Enabled = true;
         }
@@ -1579,7 +1579,7 @@ namespace ChooseFromSetup
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
             this.cmdPrioritizeTA = new System.Windows.Forms.Button();
             this.label5 = new System.Windows.Forms.Label();
-            this.numericUpDownPrioptityTA = new System.Windows.Forms.NumericUpDown();
+            this.numericUpDownPriorityTA = new System.Windows.Forms.NumericUpDown();
             this.cmdEnableTA = new System.Windows.Forms.Button();
             this.cmdInstallTA = new System.Windows.Forms.Button();
             this.groupBox3 = new System.Windows.Forms.GroupBox();
@@ -1608,7 +1608,7 @@ namespace ChooseFromSetup
             this.cmdDeleteAllMC = new System.Windows.Forms.Button();
             this.groupBoxTA.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.numericUpDownPrioptityTA)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDownPriorityTA)).BeginInit();
             this.groupBox3.SuspendLayout();
             this.StatusStrip1.SuspendLayout();
             this.groupBox4.SuspendLayout();
@@ -1619,7 +1619,7 @@ namespace ChooseFromSetup
             this.groupBoxTA.Controls.Add(this.pictureBox1);
             this.groupBoxTA.Controls.Add(this.cmdPrioritizeTA);
             this.groupBoxTA.Controls.Add(this.label5);
-            this.groupBoxTA.Controls.Add(this.numericUpDownPrioptityTA);
+            this.groupBoxTA.Controls.Add(this.numericUpDownPriorityTA);
             this.groupBoxTA.Controls.Add(this.cmdEnableTA);
             this.groupBoxTA.Controls.Add(this.cmdInstallTA);
             this.groupBoxTA.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
@@ -1661,29 +1661,29 @@ namespace ChooseFromSetup
             this.label5.TabIndex = 113;
             this.label5.Text = "Priority:";
             // 
-            // numericUpDownPrioptityTA
+            // numericUpDownPriorityTA
             // 
-            this.numericUpDownPrioptityTA.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.numericUpDownPrioptityTA.Location = new System.Drawing.Point(284, 20);
-            this.numericUpDownPrioptityTA.Maximum = new decimal(new int[] {
+            this.numericUpDownPriorityTA.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.numericUpDownPriorityTA.Location = new System.Drawing.Point(284, 20);
+            this.numericUpDownPriorityTA.Maximum = new decimal(new int[] {
             99,
             0,
             0,
             0});
-            this.numericUpDownPrioptityTA.Minimum = new decimal(new int[] {
+            this.numericUpDownPriorityTA.Minimum = new decimal(new int[] {
             1,
             0,
             0,
             0});
-            this.numericUpDownPrioptityTA.Name = "numericUpDownPrioptityTA";
-            this.numericUpDownPrioptityTA.Size = new System.Drawing.Size(39, 20);
-            this.numericUpDownPrioptityTA.TabIndex = 120;
-            this.numericUpDownPrioptityTA.Value = new decimal(new int[] {
+            this.numericUpDownPriorityTA.Name = "numericUpDownPriorityTA";
+            this.numericUpDownPriorityTA.Size = new System.Drawing.Size(39, 20);
+            this.numericUpDownPriorityTA.TabIndex = 120;
+            this.numericUpDownPriorityTA.Value = new decimal(new int[] {
             1,
             0,
             0,
             0});
-            this.numericUpDownPrioptityTA.ValueChanged += new System.EventHandler(this.numericUpDownPrioptityTA_ValueChanged);
+            this.numericUpDownPriorityTA.ValueChanged += new System.EventHandler(this.numericUpDownPriorityTA_ValueChanged);
             // 
             // cmdEnableTA
             // 
@@ -1997,7 +1997,7 @@ namespace ChooseFromSetup
             this.groupBoxTA.ResumeLayout(false);
             this.groupBoxTA.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.numericUpDownPrioptityTA)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.numericUpDownPriorityTA)).EndInit();
             this.groupBox3.ResumeLayout(false);
             this.groupBox3.PerformLayout();
             this.StatusStrip1.ResumeLayout(false);

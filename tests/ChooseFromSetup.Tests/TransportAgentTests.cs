@@ -112,7 +112,7 @@ namespace ChooseFromSetup.Tests
 		public void PrioritizeMovesTheAgent()
 		{
 			Start(Agents);
-			NumericUpDown priority = Get<NumericUpDown>("numericUpDownPrioptityTA");
+			NumericUpDown priority = Get<NumericUpDown>("numericUpDownPriorityTA");
 			Assert.Equal(3, priority.Maximum);
 			Assert.False(Get<Button>("cmdPrioritizeTA").Enabled);
 
@@ -145,7 +145,7 @@ namespace ChooseFromSetup.Tests
 
 			Click("cmdInstallTA", No);
 			Click("cmdEnableTA", No);
-			Get<NumericUpDown>("numericUpDownPrioptityTA").Value = 1;
+			Get<NumericUpDown>("numericUpDownPriorityTA").Value = 1;
 			Click("cmdPrioritizeTA", No);
 
 			Assert.Equal(Agents, State());
@@ -181,7 +181,7 @@ namespace ChooseFromSetup.Tests
 			// Reloaded in this order, a row added later goes before this program's agent.
 			Click("cmdRefreshTA");
 			Assert.Equal("Disable", Get<Button>("cmdEnableTA").Text);
-			Assert.Equal(2, Get<NumericUpDown>("numericUpDownPrioptityTA").Value);
+			Assert.Equal(2, Get<NumericUpDown>("numericUpDownPriorityTA").Value);
 		}
 
 		[Fact]
