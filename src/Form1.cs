@@ -31,7 +31,7 @@ namespace ChooseFromSetup
 		private System.Windows.Forms.ColumnHeader columnHeaderPriority;
 		internal System.Windows.Forms.Button cmdRefreshTA;
 		internal System.Windows.Forms.StatusStrip StatusStrip1;
-		private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabelEmpty;
+		private System.Windows.Forms.ToolStripStatusLabel toolStripStatusLabelStatus;
 		private System.Windows.Forms.ToolStripStatusLabel ToolStripStatusLabel3;
 		internal System.Windows.Forms.ToolStripStatusLabel ToolStripStatusLabel1;
 		internal System.Windows.Forms.ToolStripStatusLabel ToolStripStatusLabel2;
@@ -260,8 +260,8 @@ namespace ChooseFromSetup
                 cmdPrioritizeTA.Enabled = false;
                 numericUpDownPriorityTA.Enabled = false;
 
-                toolStripStatusLabelEmpty.Text = "Stopped";
-                this.toolStripStatusLabelEmpty.BackColor = System.Drawing.Color.Red;
+                toolStripStatusLabelStatus.Text = "Stopped";
+                this.toolStripStatusLabelStatus.BackColor = System.Drawing.Color.Red;
             }
             else
             {
@@ -290,14 +290,14 @@ namespace ChooseFromSetup
                 if (listViewTA.Items[iApp].SubItems[1].Text == "Enabled")
                 {
                     cmdEnableTA.Text = "Disable";
-                    toolStripStatusLabelEmpty.Text = "Running";
-                    this.toolStripStatusLabelEmpty.BackColor = System.Drawing.Color.Turquoise;
+                    toolStripStatusLabelStatus.Text = "Running";
+                    this.toolStripStatusLabelStatus.BackColor = System.Drawing.Color.Turquoise;
                 }
                 else
                 {
                     cmdEnableTA.Text = "Enable";
-                    toolStripStatusLabelEmpty.Text = "Stopped";
-                    this.toolStripStatusLabelEmpty.BackColor = System.Drawing.Color.Red;
+                    toolStripStatusLabelStatus.Text = "Stopped";
+                    this.toolStripStatusLabelStatus.BackColor = System.Drawing.Color.Red;
                 }
             }
 
@@ -595,8 +595,8 @@ namespace ChooseFromSetup
 
             if (sName == "listViewTA")
             {
-                this.toolStripStatusLabelEmpty.BackColor = System.Drawing.Color.Yellow;
-                this.toolStripStatusLabelEmpty.Text = "Please wait...";
+                this.toolStripStatusLabelStatus.BackColor = System.Drawing.Color.Yellow;
+                this.toolStripStatusLabelStatus.Text = "Please wait...";
             }
 
             // Forces the "Please wait..." state to paint now, because the pipeline call below
@@ -1591,7 +1591,7 @@ namespace ChooseFromSetup
             this.ImageList2 = new System.Windows.Forms.ImageList(this.components);
             this.cmdRefreshTA = new System.Windows.Forms.Button();
             this.StatusStrip1 = new System.Windows.Forms.StatusStrip();
-            this.toolStripStatusLabelEmpty = new System.Windows.Forms.ToolStripStatusLabel();
+            this.toolStripStatusLabelStatus = new System.Windows.Forms.ToolStripStatusLabel();
             this.ToolStripStatusLabel3 = new System.Windows.Forms.ToolStripStatusLabel();
             this.ToolStripStatusLabel1 = new System.Windows.Forms.ToolStripStatusLabel();
             this.ToolStripStatusLabel2 = new System.Windows.Forms.ToolStripStatusLabel();
@@ -1798,7 +1798,7 @@ namespace ChooseFromSetup
             // 
             this.StatusStrip1.AllowMerge = false;
             this.StatusStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripStatusLabelEmpty,
+            this.toolStripStatusLabelStatus,
             this.ToolStripStatusLabel3,
             this.ToolStripStatusLabel1,
             this.ToolStripStatusLabel2});
@@ -1810,14 +1810,14 @@ namespace ChooseFromSetup
             this.StatusStrip1.TabIndex = 114;
             this.StatusStrip1.Text = "StatusStrip1";
             // 
-            // toolStripStatusLabelEmpty
+            // toolStripStatusLabelStatus
             // 
-            this.toolStripStatusLabelEmpty.AutoSize = false;
-            this.toolStripStatusLabelEmpty.BackColor = System.Drawing.Color.Red;
-            this.toolStripStatusLabelEmpty.BorderSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.All;
-            this.toolStripStatusLabelEmpty.Name = "toolStripStatusLabelEmpty";
-            this.toolStripStatusLabelEmpty.Size = new System.Drawing.Size(82, 17);
-            this.toolStripStatusLabelEmpty.Text = " Stopped";
+            this.toolStripStatusLabelStatus.AutoSize = false;
+            this.toolStripStatusLabelStatus.BackColor = System.Drawing.Color.Red;
+            this.toolStripStatusLabelStatus.BorderSides = System.Windows.Forms.ToolStripStatusLabelBorderSides.All;
+            this.toolStripStatusLabelStatus.Name = "toolStripStatusLabelStatus";
+            this.toolStripStatusLabelStatus.Size = new System.Drawing.Size(82, 17);
+            this.toolStripStatusLabelStatus.Text = " Stopped";
             // 
             // ToolStripStatusLabel3
             // 

@@ -24,7 +24,7 @@ namespace ChooseFromSetup.Tests
 			Assert.Equal(Color.Turquoise, own.BackColor);
 			Assert.Equal("Uninstall", Get<Button>("cmdInstallTA").Text);
 			Assert.Equal("Disable", Get<Button>("cmdEnableTA").Text);
-			Assert.Equal("Running", Get<ToolStripStatusLabel>("toolStripStatusLabelEmpty").Text);
+			Assert.Equal("Running", Get<ToolStripStatusLabel>("toolStripStatusLabelStatus").Text);
 			Assert.Equal(new[] { "From: boss@example.com|00000000-0000-0000-0000-000000000003", "From: sales@example.com|00000000-0000-0000-0000-000000000002" }, Rows("listViewMC"));
 		}
 
@@ -35,7 +35,7 @@ namespace ChooseFromSetup.Tests
 
 			Assert.Equal("Install", Get<Button>("cmdInstallTA").Text);
 			Assert.False(Get<Button>("cmdEnableTA").Enabled);
-			Assert.Equal("Stopped", Get<ToolStripStatusLabel>("toolStripStatusLabelEmpty").Text);
+			Assert.Equal("Stopped", Get<ToolStripStatusLabel>("toolStripStatusLabelStatus").Text);
 		}
 
 		[Fact]
@@ -52,7 +52,7 @@ namespace ChooseFromSetup.Tests
 			Assert.Equal(Color.Turquoise, Get<ListView>("listViewTA").Items[1].BackColor);
 			Assert.Equal("Uninstall", Get<Button>("cmdInstallTA").Text);
 			Assert.True(Get<Button>("cmdEnableTA").Enabled);
-			Assert.Equal("Stopped", Get<ToolStripStatusLabel>("toolStripStatusLabelEmpty").Text);
+			Assert.Equal("Stopped", Get<ToolStripStatusLabel>("toolStripStatusLabelStatus").Text);
 		}
 
 		[Fact]
@@ -100,12 +100,12 @@ namespace ChooseFromSetup.Tests
 			Click("cmdEnableTA", Yes);
 			Assert.Equal("ChooseFrom|Disabled|2", Rows("listViewTA")[1]);
 			Assert.Equal("Enable", Get<Button>("cmdEnableTA").Text);
-			Assert.Equal("Stopped", Get<ToolStripStatusLabel>("toolStripStatusLabelEmpty").Text);
+			Assert.Equal("Stopped", Get<ToolStripStatusLabel>("toolStripStatusLabelStatus").Text);
 
 			Click("cmdEnableTA", Yes);
 			Assert.Equal("ChooseFrom|Enabled|2", Rows("listViewTA")[1]);
 			Assert.Equal("Disable", Get<Button>("cmdEnableTA").Text);
-			Assert.Equal("Running", Get<ToolStripStatusLabel>("toolStripStatusLabelEmpty").Text);
+			Assert.Equal("Running", Get<ToolStripStatusLabel>("toolStripStatusLabelStatus").Text);
 		}
 
 		[Fact]
