@@ -381,13 +381,13 @@ namespace ChooseFromSetup
                                 {
                                     foreach (PSObject result in results)
                                     {
-                                        String sDN = result.Properties["DisplayName"].Value.ToString();
+                                        String sDisplayName = result.Properties["DisplayName"].Value.ToString();
                                         // Only classifications whose display name starts with
                                         // "From: " are listed, compared without regard to case.
                                         // All others are skipped.
-                                        if (sDN.StartsWith("From: ", StringComparison.OrdinalIgnoreCase))
+                                        if (sDisplayName.StartsWith("From: ", StringComparison.OrdinalIgnoreCase))
                                         {
-                                            ListViewItem lvi = new ListViewItem(sDN);
+                                            ListViewItem lvi = new ListViewItem(sDisplayName);
 
                                             string sID = result.Properties["Identity"].Value.ToString();
                                             // Tag keeps the full Identity, which the remove
@@ -490,7 +490,7 @@ namespace ChooseFromSetup
 			DialogResult dlgResult = MessageBox.Show("Are you sure you want to perform this action?\n" + cmdInstallTA.Text + "ing Transport agent '" + Program.sAppName + "'.\nService 'MSExchangeTransport' will be restarted for the change to take effect.", Program.sSetupTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Warning);  
 			if (dlgResult != DialogResult.Yes) return;
 
-            string sCmd = "";
+            string sErr = "";
             // The cmdlet name is built from the button caption: "Install" gives
             // Install-TransportAgent and "Uninstall" gives Uninstall-TransportAgent. This means
             // the caption set in PopulateTransportAgents must stay exactly "Install" or
@@ -515,12 +515,12 @@ namespace ChooseFromSetup
                 }
                 else
                 {
-                    sCmd = "There is no '" + sAssemblyPath + "' file.\r\n\r\nThe Transport Agent cannot be installed.";
+                    sErr = "There is no '" + sAssemblyPath + "' file.\r\n\r\nThe Transport Agent cannot be installed.";
                 }
             }
 
 
-            if (string.IsNullOrEmpty(sCmd))
+            if (string.IsNullOrEmpty(sErr))
             {
                 // -Confirm:$false stops the cmdlet from prompting, because the hosted runspace has
                 // no way to answer a prompt.
@@ -529,7 +529,7 @@ namespace ChooseFromSetup
             }
             else
             {
-                ShowErr(sCmd);
+                ShowErr(sErr);
             }
 
 		}
