@@ -82,8 +82,7 @@ namespace ChooseFromSetup
 			PopulateMC();
 			listViewMC.Columns[0].ImageKey = "uparrow";
 
-			ToolTip tslt = new ToolTip();
-            using (tslt)
+            using (ToolTip tslt = new ToolTip())
             {
                 tslt.AutoPopDelay = 3000;
                 tslt.InitialDelay = 1000;
@@ -906,8 +905,7 @@ namespace ChooseFromSetup
 
                    if (!string.IsNullOrEmpty(sClassificationID))
                    {
-                       sCommand = "";
-                       sCommand = sCommand + "Set-MessageClassification";
+                       sCommand = "Set-MessageClassification";
                        sCommand = sCommand + " -Identity \"" + EscapePs(popupForm.textIdentity.Text) + "\"";
                        // The classification's Name is set to its ID text. After the reload, each
                        // row's Name key is that ID, which lets btnDeleteEnable select the new row.
@@ -1488,7 +1486,7 @@ namespace ChooseFromSetup
                                                     break;
 
                                                 }
-                                                catch { break; };
+                                                catch { break; }
                                            }
                                         }  
                                     }
